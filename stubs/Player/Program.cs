@@ -29,7 +29,7 @@ for (string line; (line = Console.ReadLine()) != null;)
             case "key" when w[1] == "r": Keyboard.current.rKey.Set(true); Keyboard.current.rKey.Set(false); break;
             case "xr": XRSettings.isDeviceActive = w[1] == "on"; break;
             case "hand":
-                Transform hand = (w[1] == "left" ? game.rig.left : game.rig.right).transform; hand.position = new Vector3(Number(2), Number(3), Number(4));
+                Transform hand = (w[1] == "left" ? game.rig.left : w[1] == "right" ? game.rig.right : null).transform; hand.position = new Vector3(Number(2), Number(3), Number(4));
                 hand.rotation = w.Length == 7 && float.TryParse(w[5], out float pitch) ? Quaternion.Euler(pitch, Number(6), 0f) : Quaternion.LookRotation(Aim(string.Join(' ', w.Skip(5))) - hand.position, Vector3.up); break;
             case "control": InputAction.Controls[w[1]] = Number(2); break;
             case "menu": if (!EditorApplication.ExecuteMenuItem(rest)) (game.GetType().GetMethods().FirstOrDefault(m => m.GetCustomAttribute<UnityEngine.ContextMenu>()?.menuItem == rest) ?? throw new ArgumentException("no menu item")).Invoke(game, null); break;
