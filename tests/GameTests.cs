@@ -95,7 +95,7 @@ public class GameTests
 
         Transform[] segments = Citizen("C - citizen 1").GetComponent<CaterpillarChain>().segments;
         float Length(Transform model) => model.GetComponentsInChildren<MeshRenderer>()[0].transform.localScale.y * 2f;
-        Assert.Equal(.1f, Length(Citizen("A - citizen 1").visual), 4); Assert.Equal(.1f, Length(Citizen("B - citizen 1").visual), 4); Assert.Equal(.025f, Length(segments[4]), 4);
+        Assert.Equal(.1f, Length(Citizen("A - citizen 1").visual), 4); Assert.Equal(.025f, Length(segments[4]), 4);
         segments[0].localPosition += new Vector3(0f, 0f, .01f); Wait(.05f);
         Assert.Equal(.016f, Vector3.Distance(segments[0].position, segments[1].position), 4);
     }

@@ -71,7 +71,7 @@ namespace MusicalMigration
             return beam;
         }
 
-        private static T[] Three<T>(T[] items) { return items != null && items.Length == 3 ? items : new T[3]; }
+        private static T[] Three<T>(T[] items) { return items?.Length == 3 ? items : new T[3]; }
 
         private static GameObject Place(Transform parent, string name, Vector3 position)
         {

@@ -12,7 +12,7 @@ public class AudioClip : Object
     public bool SetData(float[] samples, int offsetSamples) { samples.CopyTo(data, offsetSamples * channels); return true; }
 }
 
-public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+public enum AudioRolloffMode { Linear }
 
 public class AudioSource : Behaviour
 {

@@ -13,7 +13,7 @@ public class Rigidbody : Component
 }
 
 public struct RaycastHit { public float distance; public Collider collider; }
-public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+public enum QueryTriggerInteraction { Ignore }
 
 public static class Physics
 {

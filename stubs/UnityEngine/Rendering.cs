@@ -16,7 +16,8 @@ public class Renderer : Component
     public bool enabled = true;
     internal Bounds localBounds;
     private Dictionary<string, Color> properties = new();
-    public Material[] sharedMaterials { get; set; } = new Material[1];
+    private Material[] materials = new Material[1];
+    public Material[] sharedMaterials { get => (Material[])materials.Clone(); set => materials = (Material[])value.Clone(); }
     public void GetPropertyBlock(MaterialPropertyBlock block) => block.colors = new(properties);
     public void SetPropertyBlock(MaterialPropertyBlock block) => properties = new(block.colors);
     public Bounds bounds
