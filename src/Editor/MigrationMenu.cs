@@ -51,7 +51,7 @@ namespace MusicalMigration
             var origin = Place(null, "XR Origin", Vector3.zero).AddComponent<XROrigin>();
             var rig = origin.gameObject.AddComponent<MigrationRig>(); rig.origin = origin; rig.game = game;
             origin.CameraFloorOffsetObject = Place(origin.transform, "Camera Offset", Vector3.zero);
-            rig.head = Place(origin.CameraFloorOffsetObject.transform, "Main Camera", Vector3.zero).AddComponent<Camera>();
+            rig.head = origin.Camera = Place(origin.CameraFloorOffsetObject.transform, "Main Camera", Vector3.zero).AddComponent<Camera>(); rig.head.gameObject.tag = "MainCamera";
             rig.headTracking = rig.head.gameObject.AddComponent<TrackedPoseDriver>();
             rig.actions = ScriptableObject.CreateInstance<InputActionAsset>();
             InputActionMap map = rig.actions.AddActionMap("XR");

@@ -17,8 +17,8 @@ public enum AudioRolloffMode { Linear }
 public class AudioSource : Behaviour
 {
     public AudioClip clip;
-    public bool playOnAwake = true, loop;
-    public float volume = 1f, spatialBlend, dopplerLevel = 1f, minDistance = 1f, maxDistance = 500f;
+    public bool playOnAwake, loop;
+    public float volume, spatialBlend, dopplerLevel, minDistance, maxDistance;
     public AudioRolloffMode rolloffMode;
     internal double start = double.MaxValue;
     public void PlayScheduled(double time) => start = time;

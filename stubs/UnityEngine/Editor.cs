@@ -22,7 +22,7 @@ public static class EditorApplication
             if (value == playing) return;
             if (playing = value) { Broadcast("OnEnable"); return; }
             GameObject.Scene.Clear(); started.Clear(); frames = 0; AudioSettings.Speakers.Clear();
-            Mouse.current = new Mouse(); Keyboard.current = new Keyboard(); InputAction.Controls.Clear(); XRSettings.isDeviceActive = false;
+            Mouse.current = new(); Keyboard.current = new(); InputAction.Controls.Clear(); XRSettings.isDeviceActive = false;
         }
     }
 

@@ -17,13 +17,13 @@ namespace UnityEngine.InputSystem
 {
     public class Mouse
     {
-        public static Mouse current = new Mouse();
+        public static Mouse current = new();
         public readonly Vector2Control position = new(), delta = new();
         public readonly ButtonControl leftButton = new(), rightButton = new();
         public void MoveTo(Vector2 pixel) { delta.value = new Vector2(delta.value.x + pixel.x - position.value.x, delta.value.y + pixel.y - position.value.y); position.value = pixel; }
     }
 
-    public class Keyboard { public static Keyboard current = new Keyboard(); public readonly ButtonControl rKey = new(); }
+    public class Keyboard { public static Keyboard current = new(); public readonly ButtonControl rKey = new(); }
 
     public class InputAction
     {
@@ -80,4 +80,4 @@ namespace UnityEngine.XR
     public static class InputDevices { public static InputDevice GetDeviceAtXRNode(XRNode node) => new InputDevice { node = node }; }
 }
 
-namespace Unity.XR.CoreUtils { public class XROrigin : UnityEngine.MonoBehaviour { public UnityEngine.GameObject CameraFloorOffsetObject; } }
+namespace Unity.XR.CoreUtils { public class XROrigin : UnityEngine.MonoBehaviour { public UnityEngine.GameObject CameraFloorOffsetObject; public UnityEngine.Camera Camera; } }

@@ -26,7 +26,7 @@ public class GameObject : Object
     internal static readonly List<GameObject> Scene = new();
     internal static IEnumerable<Component> All => Scene.SelectMany(g => g.components);
     internal readonly List<Component> components = new();
-    public int layer;
+    public int layer; public string tag;
     public Transform transform { get; }
     public GameObject(string name) { this.name = name; Scene.Add(this); transform = AddComponent<Transform>(); }
     public T AddComponent<T>() where T : Component, new() { var c = new T { gameObject = this }; components.Add(c); return c; }
@@ -64,7 +64,7 @@ public class Transform : Component
     public Vector3 localPosition, localScale = Vector3.one;
     public Quaternion localRotation = Quaternion.identity;
     public Transform parent { get; private set; }
-    /// <summary>Keeps the local placement (worldPositionStays false).</summary>
+    /// <summary>Keeps the local placement.</summary>
     public void SetParent(Transform newParent, bool worldPositionStays) { parent?.children.Remove(this); parent = newParent; newParent?.children.Add(this); }
     public Vector3 position { get => TransformPoint(Vector3.zero); set => localPosition = parent ? parent.InverseTransformPoint(value) : value; }
     public Quaternion rotation { get => parent ? parent.rotation * localRotation : localRotation; set => localRotation = parent ? Quaternion.Inverse(parent.rotation) * value : value; }
