@@ -10,9 +10,7 @@ namespace MusicalMigration
 
         [Header("Original art, normalized to metres on spawn")]
         public GameObject mantisModel;
-        [Header("Original art, normalized to metres on spawn")]
         public GameObject duckModel;
-        [Header("Original art, normalized to metres on spawn")]
         public GameObject caterpillarHead, caterpillarBody, caterpillarTail;
         public Material[] speciesMaterials;
         public Material darkMaterial, lightMaterial;
@@ -149,7 +147,7 @@ namespace MusicalMigration
             foreach (MigrationCreature creature in creatures)
             {
                 if (creature.species == Species.B && creature.metC) harmlessB++;
-                if (creature.species == 0 && creature.metB) taughtA++;
+                if (creature.species == Species.A && creature.metB) taughtA++;
                 if (creature.Recovering || creature.Held || !creature.Grounded || !creature.Planet) continue;
                 if (creature.IsAttacking) conflicts++;
             }
