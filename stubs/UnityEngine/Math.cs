@@ -32,9 +32,9 @@ public struct Quaternion
 {
     private N.Quaternion q;
     private Quaternion(N.Quaternion q) { this.q = q; }
-    public static readonly Quaternion identity = new Quaternion(N.Quaternion.Identity);
-    public static Quaternion Euler(float x, float y, float z) => new Quaternion(N.Quaternion.CreateFromYawPitchRoll(y * Mathf.Deg2Rad, x * Mathf.Deg2Rad, z * Mathf.Deg2Rad));
-    public static Quaternion Inverse(Quaternion r) => new Quaternion(N.Quaternion.Inverse(r.q));
+    public static readonly Quaternion identity = new(N.Quaternion.Identity);
+    public static Quaternion Euler(float x, float y, float z) => new(N.Quaternion.CreateFromYawPitchRoll(y * Mathf.Deg2Rad, x * Mathf.Deg2Rad, z * Mathf.Deg2Rad));
+    public static Quaternion Inverse(Quaternion r) => new(N.Quaternion.Inverse(r.q));
     public static Quaternion LookRotation(Vector3 forward, Vector3 up)
     {
         Vector3 f = forward.normalized, r = Vector3.Cross(up, f).normalized, u = Vector3.Cross(f, r);
