@@ -69,7 +69,7 @@ namespace MusicalMigration
 
         private void SpawnPopulation()
         {
-            for (int s = 0; s < 3; s++) for (int i = 0; i < 6; i++)
+            for (int s = 0; s < 3; s++) for (int i = 0; i < MigrationRules.PopulationPerSpecies; i++)
             {
                 var citizen = new GameObject((Species)s + " - citizen " + (i + 1));
                 citizen.layer = CitizenLayer; citizen.transform.SetParent(transform, false);

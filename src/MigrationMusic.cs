@@ -46,7 +46,7 @@ namespace MusicalMigration
                 tensions[planet].amount = p.Tension;
                 for (int stem = 0; stem < 3; stem++)
                 {
-                    float target = (planet == stem ? .13f : 0f) + Mathf.Min(6, p.Count((Species)stem)) * .05f;
+                    float target = (planet == stem ? .13f : 0f) + Mathf.Min(MigrationRules.PopulationPerSpecies, p.Count((Species)stem)) * .05f;
                     sources[planet, stem].volume = Mathf.MoveTowards(sources[planet, stem].volume, target, Time.unscaledDeltaTime * .22f);
                 }
             }

@@ -15,8 +15,8 @@ namespace MusicalMigration
         public static bool Accepts(Species species, Species planet, bool metC, bool metB = false) { return species == planet || ((species != Species.B || metC) && (species != Species.A || planet != Species.C || metB)); }
         public static bool Attacks(Species attacker, Species victim, bool attackerMetC, bool attackerMetB = false) { return (attacker == Species.A && victim == Species.C && !attackerMetB) || (attacker == Species.B && victim == Species.A && !attackerMetC); }
         public static bool IsSettled(Species species, Species planet, bool metC, bool metB = false) { return (species == planet || species == PartnerFor(planet)) && Accepts(species, planet, metC, metB); }
-        public static int HarmonyCredits(int natives, int acceptedPartners) { return Math.Min(3, natives) + Math.Min(3, acceptedPartners); }
-        public static bool IsBalancedPlanet(int natives, int partners, int others, int acceptedPartners) { return natives == 3 && partners == 3 && others == 0 && acceptedPartners == 3; }
+        public static int HarmonyCredits(int natives, int acceptedPartners) { return Math.Min(HalfPopulation, natives) + Math.Min(HalfPopulation, acceptedPartners); }
+        public static bool IsBalancedPlanet(int natives, int partners, int others, int acceptedPartners) { return natives == HalfPopulation && partners == HalfPopulation && others == 0 && acceptedPartners == HalfPopulation; }
         /// <summary>Eighteen credits are full harmony; each conflict costs four percent.</summary>
         public static float Harmony(int credits, int conflicts) { return Math.Max(0f, Math.Min(1f, credits / 18f - .04f * conflicts)); }
     }
